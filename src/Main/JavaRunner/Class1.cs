@@ -14,7 +14,7 @@ namespace JavaRunner
 
         public Config()
         {
-            string exePath = System.Diagnostics.Process.GetCurrentProcess().MainModule.FileName;
+            string exePath = System.Windows.Forms.Application.ExecutablePath;
             if (exePath.EndsWith(".exe"))
             {
                 exePath = exePath.Substring(0,exePath.Length-4);
