@@ -1,0 +1,36 @@
+using System;
+using Xunit;
+namespace JavaRunner.Tests
+{
+    public class ErrorTests
+    {
+        [Fact]
+        public void FirstStartWritesTemplate()
+        {
+            String dir = Launcher.newFolder();
+            Launcher.runToError(dir, null);
+            Assert.Equal(";jar=\r\n;mainclass=\r\n;libdir=\r\n;progargs=\r\n;javabin=\r\n;javaargs=\r\n;javaweb=",
+                System.IO.File.ReadAllText(dir + "/JavaRunner.properties"));
+        }
+
+        [Fact]
+        public void NeitherJarNorMainClass()
+        {
+            String dir = Launcher.newFolder();
+            System.IO.File.WriteAllText(dir + "/JavaRunner.properties",
+                "libdir=" + Launcher.LibDir + "\n"
+                + "javabin=" + Launcher.Stub + "\n");
+            Assert.Equal("", Launcher.runToError(dir, null));
+        }
+
+        [Fact]
+        public void NoJava()
+        {
+            String dir = Launcher.newFolder();
+            System.IO.File.WriteAllText(dir + "/JavaRunner.properties",
+                "mainclass=Hello\n"
+                + "javabin=" + dir + "/missing/javaw\n");
+            Assert.Equal("", Launcher.runToError(dir, "/usr/bin:/bin"));
+        }
+    }
+}

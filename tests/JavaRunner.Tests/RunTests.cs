@@ -1,0 +1,50 @@
+using System;
+using Xunit;
+namespace JavaRunner.Tests
+{
+    public class RunTests
+    {
+        [Fact]
+        public void RunsJar()
+        {
+            String dir = Launcher.newFolder();
+            System.IO.File.WriteAllText(dir + "/JavaRunner.properties",
+                "# a comment\n"
+                + "jar=" + Launcher.Jar + "\n"
+                + ";jar=missing.jar\n"
+                + "jar\n"
+                + "  javaargs  =  -Dgreeting=Hi  \n"
+                + "javabin=" + Launcher.Stub + "\n");
+            Assert.Equal("Hi\n", Launcher.run(dir, null, ""));
+        }
+
+        [Fact]
+        public void RunsMainClassFromLibDir()
+        {
+            String dir = Launcher.newFolder();
+            System.IO.File.WriteAllText(dir + "/JavaRunner.properties",
+                "mainclass=Hello\n"
+                + "libdir=" + Launcher.LibDir + "\n"
+                + "progargs=alpha beta\n"
+                + "javabin=" + Launcher.Stub + ".exe\n");
+            String output = Launcher.run(dir, null, "\"two words\" 'say \"hi\"'");
+            Assert.Equal("Hello\nalpha\nbeta\ntwo words\nsay \"hi\"\n", output);
+        }
+
+        [Fact]
+        public void FindsJdkOnPath()
+        {
+            String dir = Launcher.newFolder();
+            String jdk = dir + "/jdk-17";
+            System.IO.Directory.CreateDirectory(jdk + "/bin");
+            // File.Exists under Mono takes "bin\javaw.exe" literally; Process.Start turns '\' into '/'.
+            System.IO.File.Copy(Launcher.Stub + ".exe", jdk + "/bin/javaw.exe");
+            System.IO.File.Copy(Launcher.Stub + ".exe", jdk + "/bin\\javaw.exe");
+            System.IO.File.WriteAllText(dir + "/JavaRunner.properties",
+                "jar=" + Launcher.Jar + "\n"
+                + "javaargs=-Dgreeting=Found\n");
+            String path = System.Environment.GetEnvironmentVariable("PATH") + ";" + jdk + "/bin";
+            Assert.Equal("Found\n", Launcher.run(dir, path, ""));
+        }
+    }
+}
