@@ -7,7 +7,7 @@ namespace JavaRunner.Tests
         [Fact]
         public void FirstStartWritesTemplate()
         {
-            String dir = Launcher.newFolder();
+            String dir = Launcher.newFolder(null);
             Launcher.runToError(dir, null);
             Assert.Equal(";jar=\r\n;mainclass=\r\n;libdir=\r\n;progargs=\r\n;javabin=\r\n;javaargs=\r\n;javaweb=",
                 System.IO.File.ReadAllText(dir + "/JavaRunner.properties"));
@@ -16,9 +16,7 @@ namespace JavaRunner.Tests
         [Fact]
         public void NeitherJarNorMainClass()
         {
-            String dir = Launcher.newFolder();
-            System.IO.File.WriteAllText(dir + "/JavaRunner.properties",
-                "libdir=" + Launcher.LibDir + "\n"
+            String dir = Launcher.newFolder("libdir=" + Launcher.LibDir + "\n"
                 + "javabin=" + Launcher.Stub + "\n");
             Assert.Equal("", Launcher.runToError(dir, null));
         }
@@ -26,10 +24,8 @@ namespace JavaRunner.Tests
         [Fact]
         public void NoJava()
         {
-            String dir = Launcher.newFolder();
-            System.IO.File.WriteAllText(dir + "/JavaRunner.properties",
-                "mainclass=Hello\n"
-                + "javabin=" + dir + "/missing/javaw\n");
+            String dir = Launcher.newFolder("mainclass=Hello\n"
+                + "javabin=" + Launcher.Root + "/missing/javaw\n");
             Assert.Equal("", Launcher.runToError(dir, "/usr/bin:/bin"));
         }
     }

@@ -24,7 +24,7 @@ namespace JavaRunner.Tests
 
         private static String buildLibDir()
         {
-            String dir = newFolder();
+            String dir = newFolder(null);
             System.IO.Directory.CreateDirectory(dir + "/lib");
             exec("javac", "-d " + dir + " " + Root + "/example/Hello.java");
             exec("jar", "cfe " + dir + "/lib/hello.jar Hello -C " + dir + " Hello.class");
@@ -51,11 +51,16 @@ namespace JavaRunner.Tests
             Assert.True(proc.ExitCode == 0, file + " " + args + " failed");
         }
 
-        public static String newFolder()
+        // A fresh folder holding JavaRunner.exe and, unless null, its JavaRunner.properties.
+        public static String newFolder(String properties)
         {
             String dir = System.IO.Path.Combine(System.IO.Path.GetTempPath(), System.IO.Path.GetRandomFileName());
             System.IO.Directory.CreateDirectory(dir);
             System.IO.File.Copy(System.AppDomain.CurrentDomain.BaseDirectory + "/JavaRunner.exe", dir + "/JavaRunner.exe");
+            if (properties != null)
+            {
+                System.IO.File.WriteAllText(dir + "/JavaRunner.properties", properties);
+            }
             return dir;
         }
 

@@ -7,9 +7,7 @@ namespace JavaRunner.Tests
         [Fact]
         public void RunsJar()
         {
-            String dir = Launcher.newFolder();
-            System.IO.File.WriteAllText(dir + "/JavaRunner.properties",
-                "# a comment\n"
+            String dir = Launcher.newFolder("# a comment\n"
                 + "jar=" + Launcher.Jar + "\n"
                 + ";jar=missing.jar\n"
                 + "jar\n"
@@ -21,9 +19,7 @@ namespace JavaRunner.Tests
         [Fact]
         public void RunsMainClassFromLibDir()
         {
-            String dir = Launcher.newFolder();
-            System.IO.File.WriteAllText(dir + "/JavaRunner.properties",
-                "mainclass=Hello\n"
+            String dir = Launcher.newFolder("mainclass=Hello\n"
                 + "libdir=" + Launcher.LibDir + "\n"
                 + "progargs=alpha beta\n"
                 + "javabin=" + Launcher.Stub + ".exe\n");
@@ -34,7 +30,7 @@ namespace JavaRunner.Tests
         [Fact]
         public void FindsJdkOnPath()
         {
-            String dir = Launcher.newFolder();
+            String dir = Launcher.newFolder(null);
             String jdk = dir + "/jdk-17";
             System.IO.Directory.CreateDirectory(jdk + "/bin");
             // File.Exists under Mono takes "bin\javaw.exe" literally; Process.Start turns '\' into '/'.
