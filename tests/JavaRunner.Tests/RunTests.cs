@@ -30,15 +30,13 @@ namespace JavaRunner.Tests
         [Fact]
         public void FindsJdkOnPath()
         {
-            String dir = Launcher.newFolder(null);
+            String dir = Launcher.newFolder("jar=" + Launcher.Jar + "\n"
+                + "javaargs=-Dgreeting=Found\n");
             String jdk = dir + "/jdk-17";
             System.IO.Directory.CreateDirectory(jdk + "/bin");
             // File.Exists under Mono takes "bin\javaw.exe" literally; Process.Start turns '\' into '/'.
             System.IO.File.Copy(Launcher.Stub + ".exe", jdk + "/bin/javaw.exe");
             System.IO.File.Copy(Launcher.Stub + ".exe", jdk + "/bin\\javaw.exe");
-            System.IO.File.WriteAllText(dir + "/JavaRunner.properties",
-                "jar=" + Launcher.Jar + "\n"
-                + "javaargs=-Dgreeting=Found\n");
             String path = System.Environment.GetEnvironmentVariable("PATH") + ";" + jdk + "/bin";
             Assert.Equal("Found\n", Launcher.run(dir, path, ""));
         }
