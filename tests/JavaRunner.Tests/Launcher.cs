@@ -25,10 +25,11 @@ namespace JavaRunner.Tests
         private static String buildLibDir()
         {
             String dir = newFolder(null);
-            System.IO.Directory.CreateDirectory(dir + "/lib");
+            // A space in the folder's name: the class path and the jar path must stay one argument each.
+            System.IO.Directory.CreateDirectory(dir + "/my lib");
             exec("javac", "-d " + dir + " " + Root + "/example/Hello.java");
-            exec("jar", "cfe " + dir + "/lib/hello.jar Hello -C " + dir + " Hello.class");
-            return dir + "/lib";
+            exec("jar", "cfe \"" + dir + "/my lib/hello.jar\" Hello -C " + dir + " Hello.class");
+            return dir + "/my lib";
         }
 
         private static System.Diagnostics.Process start(String file, String args, String dir, String path)

@@ -12,8 +12,9 @@ namespace JavaRunner.Tests
                 + ";jar=missing.jar\n"
                 + "jar\n"
                 + "  javaargs  =  -Dgreeting=Hi  \n"
+                + "progargs=alpha\n"
                 + "javabin=" + Launcher.Stub + "\n");
-            Assert.Equal("Hi\n", Launcher.run(dir, null, ""));
+            Assert.Equal("Hi\nalpha\ntwo words\n", Launcher.run(dir, null, "\"two words\""));
         }
 
         [Fact]

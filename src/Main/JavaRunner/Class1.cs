@@ -336,14 +336,22 @@ namespace JavaRunner
                     }
                     if (cfg.isRunJarFile())
                     {
-                        args2 = args2 + "-jar " + cfg.getJarFile();
+                        args2 = args2 + "-jar " + quoteArgument(cfg.getJarFile());
+                        if (cfg.getProgramArgs() != null)
+                        {
+                            args2 = args2 + " " + cfg.getProgramArgs();
+                        }
+                        for (int j = 0; j < args.Length; j++)
+                        {
+                            args2 = args2 + " " + quoteArgument(args[j]);
+                        }
                         System.Diagnostics.Process proc = System.Diagnostics.Process.Start(javaBin, args2);
                         proc.WaitForExit();
                     }
                     else
                     {
                         String cp = cfg.getClassPath();
-                        args2 = args2 + "-classpath " + cp + " " + cfg.getMainClass();
+                        args2 = args2 + "-classpath " + quoteArgument(cp) + " " + cfg.getMainClass();
                         String pargs = cfg.getProgramArgs();
                         if ((pargs != null) && (pargs.Length >= 0))
                         {
