@@ -329,40 +329,40 @@ namespace JavaRunner
                 }
                 else
                 {
-                    String args2 = "";
+                    String javaCommandLine = "";
                     if (cfg.getJavaArgs() != null)
                     {
-                        args2 = cfg.getJavaArgs()+" ";
+                        javaCommandLine = cfg.getJavaArgs()+" ";
                     }
                     if (cfg.isRunJarFile())
                     {
-                        args2 = args2 + "-jar " + quoteArgument(cfg.getJarFile());
+                        javaCommandLine = javaCommandLine + "-jar " + quoteArgument(cfg.getJarFile());
                         if (cfg.getProgramArgs() != null)
                         {
-                            args2 = args2 + " " + cfg.getProgramArgs();
+                            javaCommandLine = javaCommandLine + " " + cfg.getProgramArgs();
                         }
                         for (int j = 0; j < args.Length; j++)
                         {
-                            args2 = args2 + " " + quoteArgument(args[j]);
+                            javaCommandLine = javaCommandLine + " " + quoteArgument(args[j]);
                         }
-                        System.Diagnostics.Process proc = System.Diagnostics.Process.Start(javaBin, args2);
+                        System.Diagnostics.Process proc = System.Diagnostics.Process.Start(javaBin, javaCommandLine);
                         proc.WaitForExit();
                     }
                     else
                     {
                         String cp = cfg.getClassPath();
-                        args2 = args2 + "-classpath " + quoteArgument(cp) + " " + cfg.getMainClass();
+                        javaCommandLine = javaCommandLine + "-classpath " + quoteArgument(cp) + " " + cfg.getMainClass();
                         String pargs = cfg.getProgramArgs();
                         if ((pargs != null) && (pargs.Length >= 0))
                         {
-                            args2 = args2 + " " + pargs;
+                            javaCommandLine = javaCommandLine + " " + pargs;
                         }
                         for (int j = 0; j < args.Length; j++)
                         {
-                            args2 = args2 + " " + quoteArgument(args[j]);
+                            javaCommandLine = javaCommandLine + " " + quoteArgument(args[j]);
                         }
 
-                        System.Diagnostics.Process proc = System.Diagnostics.Process.Start(javaBin, args2);
+                        System.Diagnostics.Process proc = System.Diagnostics.Process.Start(javaBin, javaCommandLine);
                         proc.WaitForExit();
                     }
                 }
