@@ -263,8 +263,7 @@ namespace JavaRunner
             }
             else
             {
-                JavaBin jb = (JavaBin) javaList[0];
-                return jb;
+                return (JavaBin) javaList[0];
             }
         }
         public JavaBin[] getAllJavaBins()
